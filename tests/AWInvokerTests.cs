@@ -8,7 +8,7 @@ namespace AWNetInvoker.Tests
     public class AWInvokerTests
     {
         const char Field = (char)0x0001, Arg = (char)0x0002;
-        static readonly string Type = typeof(AWInvokerTests).AssemblyQualifiedName;
+        static readonly string ThisType = typeof(AWInvokerTests).AssemblyQualifiedName;
 
         public static string Echo(string[] args, out string count)
         {
@@ -45,7 +45,7 @@ namespace AWNetInvoker.Tests
         [Fact]
         public void RepliesReturnValueAndOutValue()
         {
-            Assert.Equal("a,b" + Field + "2" + Field, Invoke(Type + Field + "Echo" + Field + "a" + Arg + "b", out bool dialog));
+            Assert.Equal("a,b" + Field + "2" + Field, Invoke(ThisType + Field + "Echo" + Field + "a" + Arg + "b", out bool dialog));
             Assert.False(dialog);
         }
 
@@ -59,7 +59,7 @@ namespace AWNetInvoker.Tests
         [Fact]
         public void CommandWithoutArgumentsPassesNull()
         {
-            Assert.Equal("null" + Field, Invoke(Type + Field + "Echo", out _));
+            Assert.Equal("null" + Field, Invoke(ThisType + Field + "Echo", out _));
         }
 
         [Fact]
@@ -67,7 +67,7 @@ namespace AWNetInvoker.Tests
         {
             Assert.Equal("Cannot load assembly No.Such", Invoke("No.Such" + Field + "Echo", out bool dialog));
             Assert.True(dialog);
-            Assert.Equal("Cannot load method Missing", Invoke(Type + Field + "Missing", out dialog));
+            Assert.Equal("Cannot load method Missing", Invoke(ThisType + Field + "Missing", out dialog));
             Assert.True(dialog);
         }
 
@@ -75,7 +75,7 @@ namespace AWNetInvoker.Tests
         public void ExceptionsReplyWithOuterMessage()
         {
             Assert.Equal("Exception : Exception has been thrown by the target of an invocation.",
-                Invoke(Type + Field + "Throw", out bool dialog));
+                Invoke(ThisType + Field + "Throw", out bool dialog));
             Assert.True(dialog);
             Assert.Equal("Exception : " + new IndexOutOfRangeException().Message, Invoke("only one field", out dialog));
             Assert.True(dialog);
