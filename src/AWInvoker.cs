@@ -123,7 +123,7 @@ namespace AWNetInvoker
                 // Get the inner exception.
                 Exception innerEx = ex;
                 // Reflection wraps the callee's exception in TargetInvocationException. The dialog
-                // shows the innermost message, but the returned text uses the outer one.
+                // and the returned text both use the innermost message.
                 while (innerEx.InnerException != null)
                 {
                     innerEx = innerEx.InnerException;
@@ -133,7 +133,7 @@ namespace AWNetInvoker
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Error);
 
-                return string.Format("Exception : {0}", ex.Message);
+                return string.Format("Exception : {0}", innerEx.Message);
             }
 
             return returnValue;

@@ -72,10 +72,9 @@ namespace AWNetInvoker.Tests
         }
 
         [Fact]
-        public void ExceptionsReplyWithOuterMessage()
+        public void ExceptionsReplyWithInnermostMessage()
         {
-            Assert.Equal("Exception : Exception has been thrown by the target of an invocation.",
-                Invoke(ThisType + Field + "Throw", out bool dialog));
+            Assert.Equal("Exception : inner", Invoke(ThisType + Field + "Throw", out bool dialog));
             Assert.True(dialog);
             Assert.Equal("Exception : " + new IndexOutOfRangeException().Message, Invoke("only one field", out dialog));
             Assert.True(dialog);
