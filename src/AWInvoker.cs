@@ -63,7 +63,7 @@ namespace AWNetInvoker
                 arguments = new object[2];
                 // Without a third field the first argument stays null. With one, "a\x02b" becomes
                 // the string array {"a","b"}.
-                if (inputs.GetLongLength(0) > 2)
+                if (inputs.Length > 2)
                 {
                     // Split again with (char)0x02.
                     arguments[0] = inputs[2].Split((char)0x0002);
@@ -75,13 +75,13 @@ namespace AWNetInvoker
                 System.IO.Path.GetFullPath(
                     System.IO.Path.Combine(
                         System.IO.Path.GetDirectoryName(dllPath),
-                        string.Format(".", new object[0])
+                        "."
                     )
                 );
 
                 // Type.GetType looks only in this assembly and mscorlib unless the name is
                 // assembly-qualified.
-                Type t = null; t = Type.GetType(assemblyName);
+                Type t = Type.GetType(assemblyName);
                 if (t == null)
                 {
                     MessageBox.Show("Cannot load assembly " + assemblyName,
@@ -102,7 +102,7 @@ namespace AWNetInvoker
 
                     returnValue = string.Format("{0}" + (char)0x0001, reVal);
                     // Out argument.
-                    if (arguments.GetLength(0) > 1 &&
+                    if (arguments.Length > 1 &&
                         arguments[1] != null)
                     {
                         returnValue += string.Format("{0}" + (char)0x0001, arguments[1]);
