@@ -39,8 +39,8 @@ namespace AWNetInvoker
                 return returnValue;
             }
 
-            // Assembly name.
-            string assemblyName = "";
+            // Type name.
+            string typeName = "";
 
             // Method name.
             string methodName = "";
@@ -56,7 +56,7 @@ namespace AWNetInvoker
 
                 // A command with fewer than two fields throws here, and the catch below turns that
                 // into an "Exception : " reply.
-                assemblyName = inputs[0];
+                typeName = inputs[0];
                 methodName = inputs[1];
 
                 // There are inputs arguments.
@@ -81,14 +81,14 @@ namespace AWNetInvoker
 
                 // Type.GetType looks only in this assembly and mscorlib unless the name is
                 // assembly-qualified.
-                Type t = Type.GetType(assemblyName);
+                Type t = Type.GetType(typeName);
                 if (t == null)
                 {
-                    MessageBox.Show("Cannot load assembly " + assemblyName,
+                    MessageBox.Show("Cannot load assembly " + typeName,
                         "Error in load assembly",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
-                    return "Cannot load assembly " + assemblyName;
+                    return "Cannot load assembly " + typeName;
                 }
                 // This matches by name alone, so an overloaded name throws
                 // AmbiguousMatchException, which is caught below.
@@ -129,7 +129,7 @@ namespace AWNetInvoker
                     innerEx = innerEx.InnerException;
                 }
                 System.Windows.Forms.MessageBox.Show(innerEx.Message,
-                    "Exception in call method " + assemblyName + "-" + methodName,
+                    "Exception in call method " + typeName + "-" + methodName,
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Error);
 
